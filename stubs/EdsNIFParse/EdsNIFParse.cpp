@@ -3,6 +3,8 @@
 // names, and the byte layout of EdsCfpSerialize is this stand-in's own.
 #include <cstdint>
 #include <cstring>
+#include <fstream>
+#include <iterator>
 #include <sstream>
 #include <string>
 #include <vector>
@@ -20,6 +22,26 @@ enum : EdsError
     EDS_ERR_NOT_INITIALIZED = 0x0000FF0D,
     EDS_ERR_NOT_SUPPORTED = 0x00000007,
     EDS_ERR_INVALID_PARAMETER = 0x00000060,
+    EDS_ERR_DOMAIN_ReadUInt32 = 0x00020000,
+    EDS_ERR_DOMAIN_ReadUInt64 = 0x00040000,
+    EDS_ERR_DOMAIN_ReadBytes = 0x00080000,
+    EDS_ERR_DOMAIN_Deserialize = 0x00100000,
+    EDS_ERR_DOMAIN_CEdsContainer_HEAD = 0x00200000,
+    EDS_ERR_DOMAIN_CEdsContainer_DATA = 0x00400000,
+    EDS_ERR_DOMAIN_CEdsContainer_NWST = 0x00800000,
+    EDS_ERR_DOMAIN_CEdsContainer_WSET = 0x01000000,
+    EDS_ERR_DOMAIN_CEdsContainer_NSET = 0x02000000,
+    EDS_ERR_DOMAIN_CEdsContainer_ACTS = 0x04000000,
+};
+
+enum : uint32_t
+{
+    kEdsCreateNew = 0,
+    kEdsCreateAlways = 1,
+    kEdsOpenExisting = 2,
+    kEdsOpenAlways = 3,
+    kEdsTruncateExisting = 4,
+    kEdsAccessRead = 0,
 };
 
 enum : uint32_t
@@ -77,6 +99,15 @@ struct EdsNode
     EdsNode* parent;
     std::vector<std::pair<int, std::vector<uint8_t>>> values;
     std::vector<EdsNode*> children;
+    std::string file;
+    uint32_t access;
+};
+
+struct EdsReader
+{
+    const uint8_t* data;
+    uint32_t left;
+    int container;
 };
 
 static bool gInitialized = false;
@@ -203,6 +234,125 @@ static EdsError CheckData(EdsNode* node, int id, uint32_t type, uint32_t size, v
         return EDS_ERR_TYPE_MISMATCH;
     if (size != item->size)
         return EDS_ERR_SIZE;
+    return EDS_ERR_OK;
+}
+
+static EdsNode* Root(EdsNode* node)
+{
+    while (node->parent != nullptr)
+        node = node->parent;
+    return node;
+}
+
+static void Put(std::vector<uint8_t>& out, const void* data, size_t size)
+{
+    const uint8_t* bytes = (const uint8_t*)data;
+    out.insert(out.end(), bytes, bytes + size);
+}
+
+static void PutU32(std::vector<uint8_t>& out, uint32_t value)
+{
+    Put(out, &value, 4);
+}
+
+// The stand-in's layout: a child count, then each child as its id, its schema id, its item count,
+// each item as id, type, size and value, and its own children in the same form.
+static void WriteChildren(std::vector<uint8_t>& out, const EdsNode* node)
+{
+    PutU32(out, (uint32_t)node->children.size());
+    for (const EdsNode* child : node->children)
+    {
+        PutU32(out, (uint32_t)child->id);
+        PutU32(out, (uint32_t)child->schema);
+        PutU32(out, (uint32_t)child->values.size());
+        for (const auto& value : child->values)
+        {
+            const EdsItem* item = FindItem(value.first);
+            PutU32(out, (uint32_t)value.first);
+            PutU32(out, item->type);
+            PutU32(out, item->size);
+            Put(out, value.second.data(), value.second.size());
+        }
+        WriteChildren(out, child);
+    }
+}
+
+static EdsError Fail(const EdsReader& reader, EdsError err)
+{
+    switch (reader.container)
+    {
+        case 1: err |= EDS_ERR_DOMAIN_CEdsContainer_HEAD; break;
+        case 2: err |= EDS_ERR_DOMAIN_CEdsContainer_DATA; break;
+        case 3: err |= EDS_ERR_DOMAIN_CEdsContainer_NSET; break;
+        case 4: err |= EDS_ERR_DOMAIN_CEdsContainer_NWST; break;
+        case 5: err |= EDS_ERR_DOMAIN_CEdsContainer_WSET; break;
+        case 9: err |= EDS_ERR_DOMAIN_CEdsContainer_ACTS; break;
+    }
+    return err | EDS_ERR_DOMAIN_Deserialize;
+}
+
+static void Read(EdsReader& reader, void* out, uint32_t size, EdsError domain)
+{
+    if (reader.left < size)
+        throw Fail(reader, EDS_ERR_SIZE | domain);
+    memcpy(out, reader.data, size);
+    reader.data += size;
+    reader.left -= size;
+}
+
+static uint32_t ReadU32(EdsReader& reader)
+{
+    uint32_t value;
+    Read(reader, &value, 4, EDS_ERR_DOMAIN_ReadUInt32);
+    return value;
+}
+
+static void ReadChildren(EdsReader& reader, EdsNode* node)
+{
+    reader.container = node->id;
+    uint32_t count = ReadU32(reader);
+    for (uint32_t i = 0; i < count; i++)
+    {
+        reader.container = node->id;
+        int id = (int)ReadU32(reader);
+        int schema = (int)ReadU32(reader);
+        if (!IsContainer(id) || !IsContainer(schema))
+            throw Fail(reader, EDS_ERR_INVALID_PARAMETER);
+        EdsNode* child = NewNode(id, schema, node);
+        reader.container = id;
+        uint32_t values = ReadU32(reader);
+        for (uint32_t j = 0; j < values; j++)
+        {
+            int itemId = (int)ReadU32(reader);
+            uint32_t type = ReadU32(reader);
+            uint32_t size = ReadU32(reader);
+            std::vector<uint8_t>* value = FindValue(child, itemId);
+            if (value == nullptr)
+                throw Fail(reader, EDS_ERR_INVALID_PARAMETER);
+            if (type != FindItem(itemId)->type || size != FindItem(itemId)->size)
+                throw Fail(reader, EDS_ERR_TYPE_MISMATCH);
+            Read(reader, value->data(), size, type == kEdsUInt64Container ? EDS_ERR_DOMAIN_ReadUInt64
+                : type == kEdsBytesContainer || type == kEdsStringContainer ? EDS_ERR_DOMAIN_ReadBytes : EDS_ERR_DOMAIN_ReadUInt32);
+        }
+        ReadChildren(reader, child);
+    }
+}
+
+// Parses bytes written by WriteChildren into a new root; it keeps nothing of the buffer.
+static EdsError Parse(const uint8_t* data, uint32_t size, EdsNode** outRef)
+{
+    EdsReader reader = { data, size, 0 };
+    EdsNode* root = NewNode(0, 0, nullptr);
+    try
+    {
+        ReadChildren(reader, root);
+    }
+    catch (EdsError err)
+    {
+        Release(root);
+        return err;
+    }
+    *outRef = root;
     return EDS_ERR_OK;
 }
 
@@ -383,10 +533,88 @@ extern "C"
         return err;
     }
 
-    EdsError EdsCfpCreateRef(const char*, uint32_t, uint32_t, EdsNode**) { return EDS_ERR_NOT_SUPPORTED; }
-    EdsError EdsCfpCreateRefFromUserBuffer(const uint8_t*, uint32_t, EdsNode**) { return EDS_ERR_NOT_SUPPORTED; }
-    EdsError EdsCfpReflectProperty(EdsNode*) { return EDS_ERR_NOT_SUPPORTED; }
-    EdsError EdsCfpGetSerializeSize(EdsNode*, int32_t*) { return EDS_ERR_NOT_SUPPORTED; }
-    EdsError EdsCfpSerialize(EdsNode*, uint8_t*, int32_t) { return EDS_ERR_NOT_SUPPORTED; }
-    EdsError EdsCfpGetAESKey(uint8_t*, uint8_t*) { return EDS_ERR_NOT_SUPPORTED; }
+    EdsError EdsCfpCreateRef(const char* inFileName, uint32_t inCreateDisposition, uint32_t inDesiredAccess, EdsNode** outRef)
+    {
+        EDS_CHECK(outRef);
+        if (inFileName == nullptr)
+            return EDS_ERR_INVALID_PARAMETER;
+        std::ifstream in(inFileName, std::ios::binary);
+        EdsError err = EDS_ERR_OK;
+        if (!in && (inCreateDisposition == kEdsOpenExisting || inCreateDisposition == kEdsTruncateExisting))
+            err = EDS_ERR_NOT_EXIST_OBJECT;
+        else if (in && inCreateDisposition == kEdsCreateNew)
+            err = EDS_ERR_INVALID_PARAMETER;
+        else if (in && (inCreateDisposition == kEdsOpenExisting || inCreateDisposition == kEdsOpenAlways))
+        {
+            std::vector<uint8_t> bytes((std::istreambuf_iterator<char>(in)), std::istreambuf_iterator<char>());
+            err = Parse(bytes.data(), (uint32_t)bytes.size(), outRef);
+        }
+        else
+            *outRef = NewNode(0, 0, nullptr);
+        if (err == EDS_ERR_OK)
+        {
+            (*outRef)->file = inFileName;
+            (*outRef)->access = inDesiredAccess;
+        }
+        return err;
+    }
+
+    EdsError EdsCfpCreateRefFromUserBuffer(const uint8_t* inUserBuffer, uint32_t inBufferSize, EdsNode** outParse)
+    {
+        EDS_CHECK(outParse);
+        if (inUserBuffer == nullptr)
+            return EDS_ERR_INVALID_PARAMETER;
+        return Parse(inUserBuffer, inBufferSize, outParse);
+    }
+
+    EdsError EdsCfpReflectProperty(EdsNode* inRef)
+    {
+        EDS_CHECK(inRef);
+        EdsNode* root = Root(inRef);
+        if (root->file.empty() || root->access == kEdsAccessRead)
+            return EDS_ERR_NOT_SUPPORTED;
+        std::vector<uint8_t> bytes;
+        WriteChildren(bytes, root);
+        std::ofstream out(root->file, std::ios::binary | std::ios::trunc);
+        out.write((const char*)bytes.data(), bytes.size());
+        return out ? EDS_ERR_OK : EDS_ERR_NOT_EXIST_OBJECT;
+    }
+
+    EdsError EdsCfpGetSerializeSize(EdsNode* inRef, int32_t* outSize)
+    {
+        EDS_CHECK(inRef);
+        if (outSize == nullptr)
+            return EDS_ERR_INVALID_PARAMETER;
+        std::vector<uint8_t> bytes;
+        WriteChildren(bytes, Root(inRef));
+        *outSize = (int32_t)bytes.size();
+        return EDS_ERR_OK;
+    }
+
+    EdsError EdsCfpSerialize(EdsNode* inRef, uint8_t* outRef, int32_t inSize)
+    {
+        EDS_CHECK(inRef);
+        if (outRef == nullptr)
+            return EDS_ERR_INVALID_PARAMETER;
+        std::vector<uint8_t> bytes;
+        WriteChildren(bytes, Root(inRef));
+        if (inSize < (int32_t)bytes.size())
+            return EDS_ERR_SIZE;
+        memcpy(outRef, bytes.data(), bytes.size());
+        return EDS_ERR_OK;
+    }
+
+    // The stand-in's own key and IV, made from nothing else.
+    EdsError EdsCfpGetAESKey(uint8_t* outKey, uint8_t* outIv)
+    {
+        EDS_CHECK(outKey);
+        if (outIv == nullptr)
+            return EDS_ERR_INVALID_PARAMETER;
+        for (int i = 0; i < 16; i++)
+        {
+            outKey[i] = (uint8_t)(0x3C + 7 * i);
+            outIv[i] = (uint8_t)(0xA5 ^ (11 * i));
+        }
+        return EDS_ERR_OK;
+    }
 }
