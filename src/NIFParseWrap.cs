@@ -712,16 +712,17 @@ namespace DotnetEdsNIFParse
             IntPtr keyP = System.Runtime.InteropServices.Marshal.AllocHGlobal(keySize);
             IntPtr ivP = System.Runtime.InteropServices.Marshal.AllocHGlobal(ivSize);
 
-            // The returned error code is ignored, so this method always reports EDS_ERR_OK and the
-            // arrays hold whatever the unmanaged blocks contained if the library did not fill
-            // them.
-            EdsCfpGetAESKey(keyP, ivP);
-            // Both the key and the IV are 16 bytes, so a single loop fills them together; the
-            // bound must change along with keySize and ivSize.
-            for (int i = 0; i < 16; i++)
+            ret = EdsCfpGetAESKey(keyP, ivP);
+            // On an error the arrays stay zeroed rather than being copied from the unfilled blocks.
+            if (ret == ErrorCode.EDS_ERR_OK)
             {
-                key[i] = System.Runtime.InteropServices.Marshal.ReadByte(keyP, i);
-                iv[i] = System.Runtime.InteropServices.Marshal.ReadByte(ivP, i);
+                // Both the key and the IV are 16 bytes, so a single loop fills them together; the
+                // bound must change along with keySize and ivSize.
+                for (int i = 0; i < 16; i++)
+                {
+                    key[i] = System.Runtime.InteropServices.Marshal.ReadByte(keyP, i);
+                    iv[i] = System.Runtime.InteropServices.Marshal.ReadByte(ivP, i);
+                }
             }
             System.Runtime.InteropServices.Marshal.FreeHGlobal(keyP);
             System.Runtime.InteropServices.Marshal.FreeHGlobal(ivP);

@@ -100,6 +100,12 @@ namespace DotnetEdsNIFParse.Tests
                 Assert.Equal((byte)(0x3C + 7 * i), key[i]);
                 Assert.Equal((byte)(0xA5 ^ (11 * i)), iv[i]);
             }
+
+            NIFParseWrap.EdsCfpTerminate();
+            Assert.Equal(ErrorCode.EDS_ERR_NOT_INITIALIZED, NIFParseWrap.GetAESKey(out key, out iv));
+            Assert.Equal(new byte[16], key);
+            Assert.Equal(new byte[16], iv);
+            NIFParseWrap.EdsCfpInitialize();
         }
     }
 }
