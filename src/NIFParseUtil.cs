@@ -388,34 +388,34 @@ namespace DotnetEdsNIFParse
          List<string> foundErrors = new List<string>();
          // Each bit marks one area, and several may be set at once. For example, 0x00060000 gives
          // "ReadUInt32 / ReadUInt64". Bits outside these ten add nothing.
-         if ((0x00020000 & (int)error) != 0) {
+         if ((error & ErrorCode.EDS_ERR_DOMAIN_ReadUInt32) != 0) {
             foundErrors.Add("ReadUInt32");
          }
-         if ((0x00040000 & (int)error) != 0) {
+         if ((error & ErrorCode.EDS_ERR_DOMAIN_ReadUInt64) != 0) {
             foundErrors.Add("ReadUInt64");
          }
-         if ((0x00080000 & (int)error) != 0) {
+         if ((error & ErrorCode.EDS_ERR_DOMAIN_ReadBytes) != 0) {
             foundErrors.Add("ReadBytes");
          }
-         if ((0x00100000 & (int)error) != 0) {
+         if ((error & ErrorCode.EDS_ERR_DOMAIN_Deserialize) != 0) {
             foundErrors.Add("Deserialize");
          }
-         if ((0x00200000 & (int)error) != 0) {
+         if ((error & ErrorCode.EDS_ERR_DOMAIN_CEdsContainer_HEAD) != 0) {
             foundErrors.Add("CEdsContainer_HEAD");
          }
-         if ((0x00400000 & (int)error) != 0) {
+         if ((error & ErrorCode.EDS_ERR_DOMAIN_CEdsContainer_DATA) != 0) {
             foundErrors.Add("CEdsContainer_DATA");
          }
-         if ((0x00800000 & (int)error) != 0) {
+         if ((error & ErrorCode.EDS_ERR_DOMAIN_CEdsContainer_NWST) != 0) {
             foundErrors.Add("CEdsContainer_NWST");
          }
-         if ((0x01000000 & (int)error) != 0) {
+         if ((error & ErrorCode.EDS_ERR_DOMAIN_CEdsContainer_WSET) != 0) {
             foundErrors.Add("CEdsContainer_WSET");
          }
-         if ((0x02000000 & (int)error) != 0) {
+         if ((error & ErrorCode.EDS_ERR_DOMAIN_CEdsContainer_NSET) != 0) {
             foundErrors.Add("CEdsContainer_NSET");
          }
-         if ((0x04000000 & (int)error) != 0) {
+         if ((error & ErrorCode.EDS_ERR_DOMAIN_CEdsContainer_ACTS) != 0) {
             foundErrors.Add("CEdsContainer_ACTS");
          }
          StringBuilder sb = new StringBuilder();
@@ -430,7 +430,7 @@ namespace DotnetEdsNIFParse
          string domain = "";
          // A zero code prints just "OK" with no " :: " suffix. A nonzero code always gets the
          // suffix, even when no area bit is set, giving e.g. "SIZE :: ".
-         if (error != 0) {
+         if (error != ErrorCode.EDS_ERR_OK) {
             // Add domain string
             domain = " :: " + ErrorDomainToString(error);
          }
