@@ -568,12 +568,12 @@ namespace DotnetEdsNIFParse
             {
                 // A negative size from the library would make AllocHGlobal throw, because the
                 // value is used here unchecked.
-                userBufferP = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)inSize);
+                userBufferP = System.Runtime.InteropServices.Marshal.AllocHGlobal(inSize);
                 ret = EdsCfpSerialize(inRef, userBufferP, inSize);
                 if (ret == ErrorCode.EDS_ERR_OK)
                 {
                     outBytes = new byte[inSize];
-                    System.Runtime.InteropServices.Marshal.Copy(userBufferP, outBytes, 0, (int)inSize);
+                    System.Runtime.InteropServices.Marshal.Copy(userBufferP, outBytes, 0, inSize);
                 }
                 // Freed on both the success and failure paths of EdsCfpSerialize; the bytes have
                 // already been copied out when it succeeds.
@@ -703,7 +703,7 @@ namespace DotnetEdsNIFParse
         /// </summary>
         public static ErrorCode GetAESKey(out byte[] key, out byte[] iv)
         {
-            ErrorCode ret = ErrorCode.EDS_ERR_OK;
+            ErrorCode ret;
             int keySize = 16;
             int ivSize = 16;
             key = new byte[keySize];
@@ -717,8 +717,8 @@ namespace DotnetEdsNIFParse
             if (ret == ErrorCode.EDS_ERR_OK)
             {
                 // Both the key and the IV are 16 bytes, so a single loop fills them together; the
-                // bound must change along with keySize and ivSize.
-                for (int i = 0; i < 16; i++)
+                // bound must change if ivSize ever differs from keySize.
+                for (int i = 0; i < keySize; i++)
                 {
                     key[i] = System.Runtime.InteropServices.Marshal.ReadByte(keyP, i);
                     iv[i] = System.Runtime.InteropServices.Marshal.ReadByte(ivP, i);
